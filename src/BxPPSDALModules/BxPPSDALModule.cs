@@ -156,6 +156,14 @@ namespace BxPPSDALModules
 
         public virtual void ReceiptFromProductionMainProduct(BxISBODITransaction tx, BxPPSDataSet.ReceiptFromProductionMainProductLineRequestDataTable lines, BxPPSDataSet.IssueReceiptLineSerialBatchRequestDataTable serialsBatches,
             int puODocNum, DateTime docDate,
+            string ref2, string comments, string journalMemo, bool throwExceptionOnError, out string errorMessage, DateTime postingDate,
+            int documentNumberingSeries)
+        {
+            ReceiptFromProductionMainProduct(tx, lines, serialsBatches, puODocNum, docDate, ref2, comments, journalMemo, throwExceptionOnError, out errorMessage, postingDate, documentNumberingSeries, BxPPSDataSet.VVPDCTransactionTypeEnum.PDCTransactionType_Prinemex);
+        }
+
+        public virtual void ReceiptFromProductionMainProduct(BxISBODITransaction tx, BxPPSDataSet.ReceiptFromProductionMainProductLineRequestDataTable lines, BxPPSDataSet.IssueReceiptLineSerialBatchRequestDataTable serialsBatches,
+            int puODocNum, DateTime docDate,
             string ref2, string comments, string journalMemo, bool throwExceptionOnError, out string errorMessage,
             int documentNumberingSeries, BxPPSDataSet.VVPDCTransactionTypeEnum pdcTransactionType)
         {
