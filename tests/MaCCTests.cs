@@ -11,23 +11,15 @@ namespace BxPPSDALModules.Tests
         private readonly BxPPSDALModule module = new BxPPSDALModule();
 
         [Fact]
-        public void CostTypeIsInUseWhenASchemaLineOrAnAmountNamesIt()
+        public void CostTypesAndSchemasInUseAreFoundAndADeleteTakesOnlyItsSchemaAndLines()
         {
-            var tx = Open(Create("INSERT INTO [@BXPPS_MACCCSL] (Code, U_CostType9) VALUES ('1', 'LAB'); INSERT INTO [@BXPPS_MACCCA] VALUES ('1', 'MAT');"));
-
-            Assert.True(module.MaCCCostTypeHasReference(tx, "LAB"));
-            Assert.True(module.MaCCCostTypeHasReference(tx, "MAT"));
-            Assert.False(module.MaCCCostTypeHasReference(tx, "ENE"));
-        }
-
-        [Fact]
-        public void SchemasNamedByAnItemOrAGroupAreInUseAndADeleteTakesOnlyItsSchemaAndLines()
-        {
-            string db = Create("INSERT INTO [@BXPPS_MACCCS] VALUES ('C1'), ('C2'); INSERT INTO [@BXPPS_MACCCSL] (Code, U_CostSchema) VALUES ('1', 'C1'), ('2', 'C2');"
-                + "INSERT INTO [@BXPPS_MACCPS] VALUES ('P1'), ('P2'); INSERT INTO [@BXPPS_MACCPSL] VALUES ('1', 'P1'), ('2', 'P2');"
+            string db = Create("INSERT INTO [@BXPPS_MACCCS] VALUES ('C1'), ('C2'); INSERT INTO [@BXPPS_MACCCSL] (Code, U_CostSchema, U_CostType9) VALUES ('1', 'C1', 'LAB'), ('2', 'C2', NULL);"
+                + "INSERT INTO [@BXPPS_MACCCA] VALUES ('1', 'MAT'); INSERT INTO [@BXPPS_MACCPS] VALUES ('P1'), ('P2'); INSERT INTO [@BXPPS_MACCPSL] VALUES ('1', 'P1'), ('2', 'P2');"
                 + "INSERT INTO OITM VALUES ('I1', 'C1', 'P3'); INSERT INTO OITB VALUES (100, 'C3', 'P1');");
             var tx = Open(db);
 
+            Assert.True(module.MaCCCostTypeHasReference(tx, "LAB") && module.MaCCCostTypeHasReference(tx, "MAT"));
+            Assert.False(module.MaCCCostTypeHasReference(tx, "ENE"));
             Assert.True(module.MaCCCostSchemaHasReference(tx, "C1") && module.MaCCCostSchemaHasReference(tx, "C3"));
             Assert.False(module.MaCCCostSchemaHasReference(tx, "C2"));
             Assert.True(module.MaCCPriceSchemaHasReference(tx, "P1") && module.MaCCPriceSchemaHasReference(tx, "P3"));

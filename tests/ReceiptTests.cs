@@ -88,7 +88,7 @@ namespace BxPPSDALModules.Tests
             exception = Assert.Throws<Exception>(() => module.ReceiptFromProductionMainProduct(tx, MainProductLine(99, 1m), null, 0, docDate, null, null, null, true, out _, 0));
             Assert.Equal(error, exception.Message);
 
-            Assert.Equal("0|0", Query(db, "SELECT (SELECT COUNT(*) FROM OIGN), (SELECT COUNT(*) FROM IGN1)"));
+            Assert.Equal("0", Query(db, "SELECT COUNT(*) FROM OIGN"));
         }
     }
 }

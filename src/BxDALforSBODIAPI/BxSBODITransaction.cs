@@ -7,7 +7,7 @@ using SAPbobsCOM;
 
 namespace BxDALforSBODIAPI
 {
-    // A transaction through SAP Business One's DI API: its SQL runs in DI recordsets, on the company's own connection.
+    // A transaction through SAP Business One's DI API: its SQL runs in DI recordsets.
     public class BxSBODITransaction : BxISBODITransaction
     {
         public BxSBODITransaction(Company company)
@@ -19,11 +19,13 @@ namespace BxDALforSBODIAPI
 
         public BxDBConnectionParams DBConnectionParams { get; } = new BxDBConnectionParams();
 
-        public TxISQLRecordset GetRecordset(string sql)
+        public TxISQLRecordset GetRecordset(string sql) => new SBODIRecordset(this.DoQuery(sql));
+
+        private Recordset DoQuery(string sql)
         {
             Recordset recordset = (Recordset)this.Company.GetBusinessObject(BoObjectTypes.BoRecordset);
             recordset.DoQuery(sql);
-            return new SBODIRecordset(recordset);
+            return recordset;
         }
 
         public T QueryDataTable<T>(string where, string orderBy) where T : DataTable, new()
@@ -34,9 +36,7 @@ namespace BxDALforSBODIAPI
                 sql += " WHERE " + where;
             if (!orderBy.IsEmpty())
                 sql += " ORDER BY " + orderBy;
-            Recordset recordset = (Recordset)this.Company.GetBusinessObject(BoObjectTypes.BoRecordset);
-            recordset.DoQuery(sql);
-            for (; !recordset.EoF; recordset.MoveNext())
+            for (Recordset recordset = this.DoQuery(sql); !recordset.EoF; recordset.MoveNext())
             {
                 DataRow row = table.NewRow();
                 foreach (DataColumn column in table.Columns)

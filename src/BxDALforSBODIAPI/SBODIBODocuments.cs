@@ -9,7 +9,6 @@ namespace BxDALforSBODIAPI
         SBODIVVBO_TransactionType_Rejected
     }
 
-    // A DI document being written: the header's, the current line's and its batches' and serials' values.
     public class SBODIBODocuments : IDisposable
     {
         public enum Document_Lines_BaseTypeEnum

@@ -164,7 +164,6 @@ namespace BxPPSDataSets
             }
         }
 
-        // items (OITM) and item groups (OITB) name their cost and price schemas alike
         public class ItemsDataTable : BxDataTable<DataRow>
         {
             public readonly DataColumn CostSchemaColumn, PriceSchemaColumn;

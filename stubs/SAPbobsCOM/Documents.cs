@@ -1,5 +1,4 @@
 // Stand-in for SAP Business One's DI API: a goods receipt (OIGN/IGN1) with its lines, batches and serials.
-// Each value is kept under its column's name; Add() writes the whole document in one database transaction.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -72,7 +71,7 @@ namespace SAPbobsCOM
         }
     }
 
-    // The rows of a DI collection: values go to the current row, Add() starts the next one; rows left empty are not written.
+    // Lines, batches or serials: values go to the current row (by column), Add() starts the next; empty rows are not written.
     public class DIRows
     {
         internal readonly string Table;

@@ -68,7 +68,7 @@ namespace SAPbobsCOM
 
         public object Value
         {
-            get => this.values.TryGetValue(this.name, out object value) ? value : null;
+            get => this.values[this.name];
             set => this.values[this.name] = value;
         }
     }
