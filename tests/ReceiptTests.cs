@@ -67,10 +67,11 @@ namespace BxPPSDALModules.Tests
             AddRow(serials, "LineNumTrans", 1, "SerialNumberTrans", "S1");
 
             Assert.Equal("1", module.GoodsReceipt(tx, lines, serials, 0, docDate, null, null, null, true, out string error, 0));
-            Assert.Equal("2", module.ReceiptFromProductionByOrUfProduct(tx, lines, serials, 0, docDate, null, null, null, true, out error, postingDate, 0));
+            Assert.Equal("2", module.ReceiptFromProductionByOrUfProduct(tx, lines, serials, 0, docDate, null, null, null, true, out error, postingDate, 0, (BxPPSDataSet.VVPDCTransactionTypeEnum)2));
 
             Assert.Equal("BY1||3.5|2|A1|C\nUF1|||1||R", Query(db, "SELECT ItemCode, BaseEntry, Price, Quantity, AcctCode, TranType FROM IGN1 WHERE DocEntry = 2"));
             Assert.Equal("2|1|S1", Query(db, "SELECT * FROM OSRI WHERE BaseEntry = 2"));
+            Assert.Equal("0\n2", Query(db, "SELECT U_BXPPS_PDCTransType FROM OIGN"));
             Assert.Contains("< ReceiptFromProductionByOrUfProduct <", Query(db, "SELECT U_Description FROM [@TXCONFIG]"));
         }
 

@@ -6,12 +6,15 @@ using BxLibCore;
 
 namespace BxDALforADONET
 {
-    // The caller's transaction on any ADO.NET connection: opens it and begins; not committed, it is rolled back on Dispose.
+    // The caller's transaction on any ADO.NET connection: opens it and begins; not committed, it is rolled back on Dispose, which closes a connection it opened.
     public class BxADONETTransaction : BxIADONETTransaction, IDisposable
     {
+        private readonly bool openedHere;
+
         public BxADONETTransaction(DbConnection connection)
         {
-            if (connection.State != ConnectionState.Open)
+            this.openedHere = connection.State != ConnectionState.Open;
+            if (this.openedHere)
                 connection.Open();
             this.Connection = connection;
             this.Transaction = connection.BeginTransaction();
@@ -22,7 +25,12 @@ namespace BxDALforADONET
 
         public void Commit() => this.Transaction.Commit();
 
-        public void Dispose() => this.Transaction.Dispose();
+        public void Dispose()
+        {
+            this.Transaction.Dispose();
+            if (this.openedHere)
+                this.Connection.Close();
+        }
     }
 
     public class BxSqlCommand : IDisposable
@@ -58,7 +66,7 @@ namespace BxDALforADONET
         public void Dispose() => this.command.Dispose();
     }
 
-    public class BxSQLDataReader
+    public class BxSQLDataReader : IDisposable
     {
         public BxSQLDataReader(DbDataReader dataReader)
         {
@@ -68,5 +76,7 @@ namespace BxDALforADONET
         public DbDataReader DataReader { get; }
 
         public DateTime GetValueDate(int i) => this.DataReader.IsDBNull(i) ? BxCoreUtility.NULL_Date : this.DataReader.GetDateTime(i);
+
+        public void Dispose() => this.DataReader.Dispose();
     }
 }

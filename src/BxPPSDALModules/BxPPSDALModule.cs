@@ -255,6 +255,7 @@ namespace BxPPSDALModules
                     DI.JournalMemo = journalMemo;
                 if (!puODocNum.IsEmpty())
                     DI.Document_SetUserFieldValue(BxCoreUtility.DBColumnName(BxPPSDataSet.Me.GoodsReceipt.OutsourcingPuODocNumberColumn), puODocNum);
+                DI.Document_SetUserFieldValue(BxCoreUtility.DBColumnName(BxPPSDataSet.Me.GoodsReceipt.PDCTransactionTypeColumn), BxPPSDataSet.VVPDCTransactionType.ToInt(pdcTransactionType));
                 errorMessage = DI.Add(throwExceptionOnError); // NOTA: con throwExceptionOnError = false l'errore caratterizzato da OITW e ITW1 bloccanti non viene gestito.
 
                 string newKey = ((ICompany)((BxSBODITransaction)tx).Company).GetNewObjectKey();
@@ -482,8 +483,8 @@ namespace BxPPSDALModules
         {
             DateTime orderDate = BxCoreUtility.NULL_Date;
             string cmdTxt = "SELECT MIN(" + BxCoreUtility.DBColumnName(BxPPSDataSet.Me.ResourceAllocation.DateFromColumn) + ") FROM " + BxCoreUtility.QDBTableName(BxPPSDataSet.Me.ResourceAllocation) + " WHERE " + ClauseEQ(BxPPSDataSet.Me.ResourceAllocation.ProductionOrderDocNumColumn, docNum);
-            BxSqlCommand objCommand = new BxSqlCommand(cmdTxt, tx);
-            BxSQLDataReader objReader = new BxSQLDataReader(objCommand.ExecuteReader());
+            using BxSqlCommand objCommand = new BxSqlCommand(cmdTxt, tx);
+            using BxSQLDataReader objReader = new BxSQLDataReader(objCommand.ExecuteReader());
 
             while (objReader.DataReader.Read())
             {
@@ -498,8 +499,8 @@ namespace BxPPSDALModules
         {
             DateTime orderDate = BxCoreUtility.NULL_Date;
             string cmdTxt = "SELECT MAX(" + BxCoreUtility.DBColumnName(BxPPSDataSet.Me.ResourceAllocation.DateToColumn) + ") FROM " + BxCoreUtility.QDBTableName(BxPPSDataSet.Me.ResourceAllocation) + " WHERE " + ClauseEQ(BxPPSDataSet.Me.ResourceAllocation.ProductionOrderDocNumColumn, docNum);
-            BxSqlCommand objCommand = new BxSqlCommand(cmdTxt, tx);
-            BxSQLDataReader objReader = new BxSQLDataReader(objCommand.ExecuteReader());
+            using BxSqlCommand objCommand = new BxSqlCommand(cmdTxt, tx);
+            using BxSQLDataReader objReader = new BxSQLDataReader(objCommand.ExecuteReader());
 
             while (objReader.DataReader.Read())
             {
