@@ -52,7 +52,7 @@ namespace BxPPSDALModules
             {
                 for (int i = 1; i <= lines.Count; i++)
                 {
-                    BxPPSDataSet.ReceiptFromProductionMainProductLineRequestRow lineRequest = (BxPPSDataSet.ReceiptFromProductionMainProductLineRequestRow)lines[i - 1];
+                    BxPPSDataSet.ReceiptFromProductionMainProductLineRequestRow lineRequest = lines[i - 1];
 
                     if (lineRequest.QuantityTrans <= 0.0m)
                         throw new Exception(L.QuantityMustBeGreaterThanZero); // non è possibile mandare a magazzino una quantità negativa tramite DI API
@@ -129,7 +129,7 @@ namespace BxPPSDALModules
                         DI.Document_Lines_CostingCode = lineRequest.CostingCodeTrans;
 
                     if (serialsBatches != null && serialsBatches.Count > 0)
-                        this.AddSerialOrBatchNumbersToDocLine(lineRequest, serialsBatches, DI, (BxIDALTransaction)tx, true, postingDate);
+                        this.AddSerialOrBatchNumbersToDocLine(lineRequest, serialsBatches, DI, tx, true, postingDate);
                     //eventuale assegnamento regola ripartizione
                     if (poss.TryGetValue(lineRequest.ProductionOrderDocNumTrans, out posRow_filter))
                         if (!posRow_filter.DistributionRuleSBO.IsEmpty())
@@ -221,7 +221,7 @@ namespace BxPPSDALModules
             {
                 for (int i = 1; i <= lines.Count; i++)
                 {
-                    BxPPSDataSet.ReceiptFromProductionByOrUfProductLineRequestRow lineRequest = (BxPPSDataSet.ReceiptFromProductionByOrUfProductLineRequestRow)lines[i - 1];
+                    BxPPSDataSet.ReceiptFromProductionByOrUfProductLineRequestRow lineRequest = lines[i - 1];
 
                     if (lineRequest.QuantityTrans <= 0.0m)
                         throw new Exception(L.QuantityMustBeGreaterThanZero); // non è possibile mandare a magazzino una quantità negativa tramite DI API
@@ -239,7 +239,7 @@ namespace BxPPSDALModules
                         DI.Document_Lines_CostingCode = lineRequest.CostingCodeTrans;
 
                     if (serialsBatches != null && serialsBatches.Count > 0)
-                        this.AddSerialOrBatchNumbersToDocLine(lineRequest, serialsBatches, DI, (BxIDALTransaction)tx, true, postingDate);
+                        this.AddSerialOrBatchNumbersToDocLine(lineRequest, serialsBatches, DI, tx, true, postingDate);
                     if (i != lines.Count)
                         DI.Document_Lines_Add();
                 }
@@ -258,9 +258,7 @@ namespace BxPPSDALModules
                 DI.Document_SetUserFieldValue(BxCoreUtility.DBColumnName(BxPPSDataSet.Me.GoodsReceipt.PDCTransactionTypeColumn), BxPPSDataSet.VVPDCTransactionType.ToInt(pdcTransactionType));
                 errorMessage = DI.Add(throwExceptionOnError); // NOTA: con throwExceptionOnError = false l'errore caratterizzato da OITW e ITW1 bloccanti non viene gestito.
 
-                string newKey = ((ICompany)((BxSBODITransaction)tx).Company).GetNewObjectKey();
-
-                return newKey;
+                return ((BxSBODITransaction)tx).Company.GetNewObjectKey();
             }
         }
 
@@ -462,7 +460,7 @@ namespace BxPPSDALModules
         {
             using (BxSqlCommand cmd = new BxSqlCommand("SELECT " + expression, tx))
             {
-                return ((object)cmd.ExecuteScalar(false)).ToDecimal();
+                return cmd.ExecuteScalar(false).ToDecimal();
             }
         }
 

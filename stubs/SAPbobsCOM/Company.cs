@@ -3,11 +3,6 @@ using SqlServer;
 
 namespace SAPbobsCOM
 {
-    public interface ICompany
-    {
-        string GetNewObjectKey();
-    }
-
     public enum BoObjectTypes
     {
         oInventoryGenEntry = 59,
@@ -20,7 +15,7 @@ namespace SAPbobsCOM
         botrntReject
     }
 
-    public class Company : ICompany
+    public class Company
     {
         internal SqlServerConnection Connection;
         internal string NewObjectKey = "";
